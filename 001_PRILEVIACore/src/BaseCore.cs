@@ -112,10 +112,6 @@ namespace PRILEVIA.Core
 
 			public void AddAssemblyUnitInitializer(Action<ITypeRegistrar> registration)
 			{
-				registration(TypeRegistrar);
-
-				// The registration runs before these checks, so a rejected initializer has already
-				// registered its types when the exception is thrown.
 				if (!registration.Method.IsStatic)
 				{
 					throw new InvalidOperationException(String.Format(Properties.Resources.BaseCore_AddAssemblyUnitInitializer_Method_must_be_static, registration.Method));
@@ -128,6 +124,8 @@ namespace PRILEVIA.Core
 				{
 					throw new InvalidOperationException(Properties.Resources.BaseCore_AddAssemblyUnitInitializer_Initializer_type_must_be_static_class);
 				}
+
+				registration(TypeRegistrar);
 
 				Assembly assembly = type.Assembly;
 				// Several initializers from one assembly record that assembly only once.
@@ -207,14 +205,14 @@ namespace PRILEVIA.Core
 
 		public IReadOnlyCollection<Assembly> Assemblies => _typeRegistrarEx.Assemblies;
 
-		protected BaseCore(T applicationContext, IServiceCollection? serviceCollection = null, bool autoStartServices = true)
+		protected BaseCore(T applicationContext, IServiceCollection? serviceCollection = null, bool autoStartServices = true, Action<String>? logOutputFunc = null)
 		{
 			_resolveService = new ResolveService(serviceCollection);
 			_typeRegistrarEx = new TypeRegistrarEx(_resolveService);
 			AutoStartServices = autoStartServices;
 			// Logging starts at Trace, so every level reaches the provider unless ConfigureLogging
 			// raises the minimum.
-			InitializeCore(applicationContext, null, builder =>
+			InitializeCore(applicationContext, logOutputFunc, builder =>
 			{
 				builder.SetMinimumLevel(LogLevel.Trace);
 			});

@@ -3,6 +3,7 @@ using PRILEVIA.Define.Services.Services.Environment;
 using PRILEVIA.NetExtension.Misc;
 using PRILEVIA.NetExtension.Misc.Events;
 using PRILEVIA.NetExtension.Misc.Events.Target;
+using ITimer = PRILEVIA.Define.Services.Services.Environment.ITimer;
 
 namespace PRILEVIA.Core.Services
 {

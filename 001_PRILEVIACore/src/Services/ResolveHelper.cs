@@ -16,7 +16,7 @@ namespace PRILEVIA.Core.Services
 		public static void AutoStartServices<T>(ITypeResolver typeResolver, Action<Type, Exception> errorHandler) where T : IResolvableObject
 		{
 			// ReSharper disable once ForCanBeConvertedToForeach
-			IReadOnlyList<Type> list = typeResolver.GetAllRegisteredTypes();
+			IReadOnlyList<Type> list = typeResolver.GetAllRegisteredTypes().ToList();
 			for (int i = 0; i < list.Count; i++)
 			{
 				Type type = list[i];

@@ -5,11 +5,11 @@ using System.Linq;
 
 using Microsoft.EntityFrameworkCore;
 
-using OC.Define.Domain.Data;
-using OC.Define.Domain.Entities;
+using PRILEVIA.Define.Domain.Data;
+using PRILEVIA.Define.Domain.Entities;
 using PRILEVIA.Services.DataManagement.DbContext;
-using OC.NetExtension.Extensions;
-using OC.Define.Domain.Entities.Database;
+using PRILEVIA.NetExtension.Extensions;
+using PRILEVIA.Define.Domain.Entities.Database;
 
 namespace PRILEVIA.Services.DataManagement.DataCenter
 {

@@ -7,12 +7,12 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using Microsoft.Data.Sqlite;
 
-using OC.Define.Domain.Types;
-using OC.Define.Services;
-using OC.NetExtension.Extensions;
-using OC.NetExtension.Helpers;
+using PRILEVIA.Define.Domain.Types;
+using PRILEVIA.Define.Services;
+using PRILEVIA.NetExtension.Extensions;
+using PRILEVIA.NetExtension.Helpers;
 using PRILEVIA.Services.DataManagement.Objects;
-using OC.Define.Domain.Entities.Database;
+using PRILEVIA.Define.Domain.Entities.Database;
 using PRILEVIA.Services.DataManagement.Converters;
 
 namespace PRILEVIA.Services.DataManagement.DbContext

@@ -7,9 +7,9 @@ using System.Reflection;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
-using OC.Define.Domain.Entities;
-using OC.Define.Domain.Types;
-using OC.NetExtension.Extensions;
+using PRILEVIA.Define.Domain.Entities;
+using PRILEVIA.Define.Domain.Types;
+using PRILEVIA.NetExtension.Extensions;
 using PRILEVIA.Services.DataManagement.Converters;
 
 namespace PRILEVIA.Services.DataManagement.DbContext

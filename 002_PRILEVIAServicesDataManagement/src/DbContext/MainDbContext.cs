@@ -2,10 +2,10 @@ using System;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Internal;
-using OC.Define.Domain.Entities;
-using OC.Define.Domain.Entities.Database;
-using OC.Define.Services;
-using OC.NetExtension.Misc;
+using PRILEVIA.Define.Domain.Entities;
+using PRILEVIA.Define.Domain.Entities.Database;
+using PRILEVIA.Define.Services;
+using PRILEVIA.NetExtension.Misc;
 using PRILEVIA.Services.DataManagement.Objects;
 using PRILEVIA.Services.DataManagement.Properties;
 

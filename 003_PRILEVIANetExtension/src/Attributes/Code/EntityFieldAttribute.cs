@@ -1,0 +1,9 @@
+namespace PRILEVIA.NetExtension.Attributes.Code;
+
+/// <summary>
+/// Marks a property that holds an entity's stored data.
+/// </summary>
+[AttributeUsage(AttributeTargets.Property)]
+public sealed class EntityFieldAttribute : Attribute
+{
+}

@@ -1,0 +1,9 @@
+namespace PRILEVIA.NetExtension.Attributes.Code;
+
+/// <summary>
+/// Marks a public type that a module means to expose.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Struct | AttributeTargets.Enum)]
+public sealed class ExportedTypeAttribute : Attribute
+{
+}

@@ -1,0 +1,19 @@
+namespace PRILEVIA.Define.Services;
+
+/// <summary>
+/// What a host tells the services about where it keeps its files; the host registers it.
+/// </summary>
+public interface IApplicationContext : IExceptionHandlingContext, ISingletonResolvableObject
+{
+    string LogFolder { get; }
+
+    string DatabaseFolder { get; }
+}
+
+/// <summary>
+/// Names the container an object belongs to.
+/// </summary>
+public interface IContainerIdentity
+{
+    Guid ContainerId { get; }
+}

@@ -1,0 +1,45 @@
+using PRILEVIA.NetExtension.Misc.Events;
+
+namespace PRILEVIA.Define.Services.Services.Environment;
+
+/// <summary>
+/// The process as the services see it: its clock, its timers and its exit.
+/// </summary>
+public interface IEnvironment : ISingletonResolvableObject
+{
+    /// <summary>
+    /// Raises ExitEvent.
+    /// </summary>
+    void Exit();
+
+    DateTime GetNow();
+
+    /// <summary>
+    /// Calls the callback after dueTime, then every period, until the timer is disposed or the
+    /// callback throws; the exception then goes to UnhandledExceptionSink with the given context.
+    /// </summary>
+    ITimer RunTimer(Action callback, TimeSpan dueTime, TimeSpan period, TimerTickExecutionType timerTickExecutionType = TimerTickExecutionType.Default,
+        IExceptionHandlingContext? exceptionHandlingContext = null);
+
+    IEvent<EventArgs> ExitEvent { get; }
+}
+
+/// <summary>
+/// A running timer; disposing it stops it.
+/// </summary>
+public interface ITimer : IDisposable
+{
+}
+
+public enum TimerTickExecutionType
+{
+    /// <summary>
+    /// Every tick runs at once, so ticks may overlap.
+    /// </summary>
+    Default,
+
+    /// <summary>
+    /// Ticks run one at a time.
+    /// </summary>
+    Serialized,
+}
