@@ -62,10 +62,12 @@ internal sealed class SettingsStorage : DisposableObject, ISettingsStorage
     {
         using var context = new MainDbContext(_applicationContext);
 
-        while (!_processingThreadCancellationToken.IsCancellationRequested)
+        // After cancellation the loop still runs until the queue is empty, so values set just
+        // before Dispose reach the database.
+        while (!_processingThreadCancellationToken.IsCancellationRequested || _updateQueue.Count > 0)
         {
             // A 100 ms wait bounds how long cancellation takes to notice without a signal.
-            if (!_processingUpdatesTrigger.WaitOne(100)) continue;
+            if (!_processingUpdatesTrigger.WaitOne(100) && !_processingThreadCancellationToken.IsCancellationRequested) continue;
 
             // The short pause lets closely spaced SetValue calls land in the same batch before the
             // queue is swapped.

@@ -24,5 +24,5 @@ internal class Property
     public string Name { get; init; }
 
     [EntityField]
-    public string Value { get; set; }
+    public string? Value { get; set; }
 }
