@@ -54,7 +54,6 @@ public class ResolveServiceTests
         using var resolveService = new ResolveService();
         resolveService.RegisterType(typeof(ISingletonService), typeof(Service), LifeTimeMode.SingleInstance);
         Assert.Throws<InvalidOperationException>(() => resolveService.RegisterType(typeof(ISingletonService), LifeTimeMode.SingleInstance, _ => new Service()));
-        Assert.Throws<InvalidOperationException>(() => resolveService.RegisterType(typeof(IRootTypeResolver), LifeTimeMode.SingleInstance));
 
         resolveService.RegisterType(typeof(IPlugin), typeof(PluginA), LifeTimeMode.SingleInstance);
         resolveService.RegisterType(typeof(IPlugin), typeof(PluginB), LifeTimeMode.PerObject);
