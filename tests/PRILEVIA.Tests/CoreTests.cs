@@ -32,11 +32,18 @@ public class CoreTests
     public void ModuleInitializerRegistersTheModuleAndItsAssemblyOnce()
     {
         using var folder = new TestFolder();
-        using var core = new ExampleCore(folder.CreateContext());
+        using var core = ExtendedCore.Create(folder.CreateContext(), registrar =>
+        {
+            registrar.AddAssemblyUnitInitializer(SingletonInitializer.Add);
+            registrar.AddAssemblyUnitInitializer(ScopedInitializer.Add);
+        });
 
-        Assert.NotNull(core.RootTypeResolver.Resolve<ISettingsStorage>());
-        Assert.NotNull(core.RootTypeResolver.Resolve<IDataManager>());
-        Assert.Same(typeof(Initializer).Assembly, Assert.Single(core.Assemblies));
+        var registered = core.RootTypeResolver.GetAllRegisteredTypes().ToList();
+        Assert.Contains(typeof(ISettingsStorage), registered);
+        Assert.Contains(typeof(IDataManager), registered);
+        Assert.Contains(typeof(ISingletonService), registered);
+        Assert.Contains(typeof(IScopedService), registered);
+        Assert.Equal(new[] { typeof(Initializer).Assembly, typeof(CoreTests).Assembly }, core.Assemblies);
     }
 
     [Fact]
@@ -91,6 +98,22 @@ public class CoreTests
         finally
         {
             UnhandledExceptionSink.ExceptionRegistered -= handler;
+        }
+    }
+
+    private static class SingletonInitializer
+    {
+        public static void Add(ITypeRegistrar registrar)
+        {
+            registrar.RegisterSingleton<ISingletonService, Service>();
+        }
+    }
+
+    private static class ScopedInitializer
+    {
+        public static void Add(ITypeRegistrar registrar)
+        {
+            registrar.RegisterScoped<IScopedService, Service>();
         }
     }
 

@@ -13,11 +13,8 @@ public class EnvironmentTests
     {
         IEnvironment environment = new Environment();
         var senders = new List<object?>();
-        EventHandler<EventArgs> handler = (sender, _) => senders.Add(sender);
 
-        environment.ExitEvent.Subscribe(handler);
-        environment.Exit();
-        environment.ExitEvent.Unsubscribe(handler);
+        environment.ExitEvent.Subscribe((sender, _) => senders.Add(sender));
         environment.Exit();
 
         Assert.Same(environment, Assert.Single(senders));

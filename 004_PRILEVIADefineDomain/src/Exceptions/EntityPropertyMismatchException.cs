@@ -8,17 +8,5 @@ public sealed class EntityPropertyMismatchException : Exception
     public EntityPropertyMismatchException(object entity, string propertyName, object? oldValue, object? newValue)
         : base(string.Format("Property {0} of {1} is \"{2}\", not \"{3}\"", propertyName, entity.GetType().Name, oldValue, newValue))
     {
-        Entity = entity;
-        PropertyName = propertyName;
-        OldValue = oldValue;
-        NewValue = newValue;
     }
-
-    public object Entity { get; }
-
-    public string PropertyName { get; }
-
-    public object? OldValue { get; }
-
-    public object? NewValue { get; }
 }

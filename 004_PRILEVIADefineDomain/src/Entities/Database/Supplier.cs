@@ -7,12 +7,3 @@ public enum Supplier
 {
     Default,
 }
-
-/// <summary>
-/// Marks on a shop's product; stored as their int value.
-/// </summary>
-[Flags]
-public enum ProductTags
-{
-    None = 0,
-}

@@ -23,23 +23,3 @@ public interface IEnvironment : ISingletonResolvableObject
 
     IEvent<EventArgs> ExitEvent { get; }
 }
-
-/// <summary>
-/// A running timer; disposing it stops it.
-/// </summary>
-public interface ITimer : IDisposable
-{
-}
-
-public enum TimerTickExecutionType
-{
-    /// <summary>
-    /// Every tick runs at once, so ticks may overlap.
-    /// </summary>
-    Default,
-
-    /// <summary>
-    /// Ticks run one at a time.
-    /// </summary>
-    Serialized,
-}

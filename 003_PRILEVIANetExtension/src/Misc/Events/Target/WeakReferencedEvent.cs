@@ -19,19 +19,6 @@ public sealed class WeakReferencedEvent<T> : IEventRaiseable<T>
         }
     }
 
-    public void Unsubscribe(EventHandler<T> handler)
-    {
-        lock (_subscriptions)
-        {
-            foreach (Delegate single in handler.GetInvocationList())
-            {
-                int index = _subscriptions.FindIndex(x => x.Matches(single));
-                if (index >= 0)
-                    _subscriptions.RemoveAt(index);
-            }
-        }
-    }
-
     /// <summary>
     /// Handlers are called outside the lock, in the order they subscribed.
     /// </summary>
@@ -64,14 +51,6 @@ public sealed class WeakReferencedEvent<T> : IEventRaiseable<T>
             _method = handler.Method;
             if (handler.Target != null)
                 _target = new WeakReference<object>(handler.Target);
-        }
-
-        public bool Matches(Delegate handler)
-        {
-            if (_method != handler.Method)
-                return false;
-
-            return _target == null ? handler.Target == null : _target.TryGetTarget(out var target) && target == handler.Target;
         }
 
         public EventHandler<T>? GetHandler()

@@ -9,11 +9,3 @@ public interface IApplicationContext : IExceptionHandlingContext, ISingletonReso
 
     string DatabaseFolder { get; }
 }
-
-/// <summary>
-/// Names the container an object belongs to.
-/// </summary>
-public interface IContainerIdentity
-{
-    Guid ContainerId { get; }
-}

@@ -1,0 +1,6 @@
+namespace PRILEVIA.Define.Domain.Entities;
+
+public interface IKeyedEntity<TKey>
+{
+    TKey GetKey();
+}

@@ -1,0 +1,5 @@
+namespace PRILEVIA.Define.Domain.Entities;
+
+public interface IMinRetailPriceViolationEntity : IIdentifiedEntity, IMinRetailPriceViolationParameters, IKeyedEntity<MinRetailPriceViolationKey>
+{
+}

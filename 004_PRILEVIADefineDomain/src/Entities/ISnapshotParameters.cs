@@ -1,0 +1,7 @@
+namespace PRILEVIA.Define.Domain.Entities;
+
+public interface ISnapshotParameters
+{
+    string ShopId { get; }
+    string? Creator { get; }
+}

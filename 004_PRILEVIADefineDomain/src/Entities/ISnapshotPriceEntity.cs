@@ -1,0 +1,5 @@
+namespace PRILEVIA.Define.Domain.Entities;
+
+public interface ISnapshotPriceEntity : IIdentifiedEntity, ISnapshotPriceParameters
+{
+}

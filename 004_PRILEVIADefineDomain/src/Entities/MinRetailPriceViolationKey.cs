@@ -1,0 +1,3 @@
+namespace PRILEVIA.Define.Domain.Entities;
+
+public sealed record MinRetailPriceViolationKey(string ShopId, long Sku, DateTime DateTime) : IEntityKey;

@@ -1,0 +1,8 @@
+namespace PRILEVIA.Define.Services;
+
+/// <summary>
+/// Resolved once per container.
+/// </summary>
+public interface ISingletonResolvableObject : IResolvableObject
+{
+}

@@ -1,0 +1,8 @@
+using PRILEVIA.Define.Services;
+
+namespace PRILEVIA.Tests;
+
+[AutoStart]
+public interface IFailingAutoStartService : ISingletonResolvableObject
+{
+}

@@ -1,0 +1,7 @@
+using PRILEVIA.Define.Services;
+
+namespace PRILEVIA.Tests;
+
+public interface ISingletonService : ISingletonResolvableObject
+{
+}

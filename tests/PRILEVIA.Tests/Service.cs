@@ -1,0 +1,5 @@
+namespace PRILEVIA.Tests;
+
+public sealed class Service : ITransientService, ISingletonService, IScopedService
+{
+}
