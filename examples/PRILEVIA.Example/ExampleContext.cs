@@ -5,7 +5,7 @@ namespace PRILEVIA.Example;
 /// <summary>
 /// The host's part: where logs and the database go, and which container this is.
 /// </summary>
-public class ExampleContext : IApplicationContext, IContainerIdentity
+public class ExampleContext : IApplicationContext
 {
     public ExampleContext(string folder)
     {

@@ -61,6 +61,21 @@ public class DataManagerTests
         Assert.Null(read.WebPrices.All.FindByKey(new WebPriceKey("shop-2", 1)));
     }
 
+    [Fact]
+    public void SnapshotsOfAProductWrittenAgainAfterARestartAreAllRead()
+    {
+        using var folder = new TestFolder();
+        using (var core = new ExampleCore(folder.CreateContext()))
+            Write(core, session => WriteKeyedRecords(session, "v1", 10));
+
+        using var next = new ExampleCore(folder.CreateContext());
+        ISupplierProductEntity? supplierProduct = null;
+        Write(next, session => supplierProduct = session.CreateOrUpdateSupplierProduct(new SupplierProductEntity { Supplier = Supplier.Default, OfferId = "sp-1", Name = "v2", Model = "model" }));
+
+        using var read = DataManagerOf(next).CreateReadSession(true);
+        Assert.Equal(new[] { "v1", "v2" }, read.GetSupplierProductSnapshots(supplierProduct!).Select(x => x.Name).Order());
+    }
+
     private static TValue Only<T, TValue>(IDataSet<T> set, Func<T, TValue> value) => value(Assert.Single(set.All));
 
     [Fact]

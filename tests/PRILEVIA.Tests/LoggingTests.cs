@@ -45,6 +45,32 @@ public class LoggingTests
     }
 
     [Fact]
+    public void RecordGoesToTheFileOfItsOwnDate()
+    {
+        using var folder = new TestFolder();
+        var engine = new DiskOperationsEngine(folder.Path, "default");
+        engine.Enqueue(new DateTime(2000, 1, 1, 23, 59, 59), "late");
+        engine.Enqueue(new DateTime(2000, 1, 2, 0, 0, 1), "early");
+        engine.Dispose();
+
+        Assert.Equal(new[] { "late" }, File.ReadAllLines(Path.Combine(folder.Path, "2000-01-01.log")));
+        Assert.Equal(new[] { "early" }, File.ReadAllLines(Path.Combine(folder.Path, "2000-01-02.log")));
+    }
+
+    [Fact]
+    public void LogFileThatCannotBeOpenedDoesNotKeepTheCoreFromDisposing()
+    {
+        using var folder = new TestFolder();
+        var context = folder.CreateContext();
+        Directory.CreateDirectory(folder.Path);
+        File.WriteAllText(context.LogFolder, "a file where the log folder should be");
+        var core = new ExampleCore(context);
+        core.RootTypeResolver.Resolve<ILogService>().ForContext("default").Info("line");
+
+        Assert.True(Task.Run(core.Dispose).Wait(TimeSpan.FromSeconds(10)));
+    }
+
+    [Fact]
     public void DelegateLoggerHandsEachLineAndExceptionToTheCallbackAndWritesNoFile()
     {
         using var folder = new TestFolder();

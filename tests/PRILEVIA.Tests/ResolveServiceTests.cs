@@ -73,6 +73,9 @@ public class ResolveServiceTests
         Assert.Throws<InvalidOperationException>(() => resolveService.RegisterType(typeof(AutoStartedService), LifeTimeMode.PerObject));
         Assert.Throws<InvalidOperationException>(() => resolveService.RegisterType(typeof(AutoStartedService), typeof(AutoStartedService), LifeTimeMode.PerObject));
         Assert.Throws<InvalidOperationException>(() => resolveService.RegisterType(typeof(AutoStartedService), LifeTimeMode.PerObject, _ => new AutoStartedService()));
+        Assert.Throws<InvalidOperationException>(() => resolveService.RegisterType(typeof(IAutoStartService), typeof(AutoStartedService), LifeTimeMode.PerObject));
+        Assert.Throws<InvalidOperationException>(() => resolveService.RegisterType(typeof(IAutoStartService), LifeTimeMode.PerObject, _ => new AutoStartedService()));
+        Assert.DoesNotContain(typeof(IAutoStartService), resolveService.GetAllRegisteredTypes());
         Assert.DoesNotContain(typeof(AutoStartedService), resolveService.GetAllRegisteredTypes());
     }
 

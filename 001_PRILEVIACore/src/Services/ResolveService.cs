@@ -163,9 +163,11 @@ public sealed class ResolveService : DisposableObject, ITypeRegistrar, IRootType
 
     private static void CheckTransientTypeIsNotMarkedForAutoStart(Type type)
     {
-        // Only interfaces are checked for AutoStartAttribute, not the type itself.
+        // The type itself, as an interface registered for its implementation, and the
+        // interfaces it implements are checked for AutoStartAttribute.
         var markedInterface = type
             .GetInterfaces()
+            .Prepend(type)
             .FirstOrDefault(x => x.GetCustomAttribute<AutoStartAttribute>() is not null);
 
         if (markedInterface is not null)

@@ -177,17 +177,15 @@ namespace PRILEVIA.Services.DataManagement.DataCenter
 		    }
 
 		    /// <summary>
-		    /// When the navigation collection is empty, the snapshots of this product are queried
-		    /// so the context attaches them to productImpl.Snapshots. whereClause is then applied
-		    /// in memory to that collection.
+		    /// The snapshots of this product are queried so the context attaches them all to
+		    /// productImpl.Snapshots. whereClause is then applied in memory to that collection.
 		    /// </summary>
 		    public IReadOnlyList<ISupplierProductSnapshotEntity> GetSupplierProductSnapshots(ISupplierProductEntity supplierProduct, Func<ISupplierProductSnapshotEntity, bool> whereClause = null)
 		    {
 		        return ExecuteMainContext(context =>
 		        {
 		            var productImpl = context.CheckAndGetAttached(supplierProduct);
-                    if (!productImpl.Snapshots.Any())
-                        context.SupplierProductSnapshots.Where(x => x.SupplierProductId == productImpl.Id).Fetch();
+                    context.SupplierProductSnapshots.Where(x => x.SupplierProductId == productImpl.Id).Fetch();
 
                     return productImpl.Snapshots.Where(x => whereClause == null || whereClause(x)).ToArray();
 		        });

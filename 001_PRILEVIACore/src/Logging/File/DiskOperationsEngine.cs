@@ -68,11 +68,11 @@ internal sealed class DiskOperationsEngine : IDisposable
             period: FileOperationsInterval);
     }
 
-    private void OpenFile()
+    private void OpenFile(DateTime day)
     {
         try
         {
-            _today = DateTime.Today;
+            _today = day;
 
             var fileName = Path.Combine(_folder, $"{_today:yyyy-MM-dd}.log");
             // The "default" context writes to "2024-05-01.log"; a context "Net" writes to
@@ -128,11 +128,13 @@ internal sealed class DiskOperationsEngine : IDisposable
             lock (_logFileStreamLock)
             {
                 // The file is chosen by the record's own date, so records queued just before
-                // midnight and drained after it still go to the earlier day's file.
-                if (record.Timestamp.Date != _today || _logFileStream is null)
+                // midnight and drained after it still go to the earlier day's file. A file that
+                // failed to open is tried again only by the drain's first record, so the failure,
+                // reported back into this queue, cannot keep the drain going.
+                if (record.Timestamp.Date != _today || (_logFileStream is null && count == 1))
                 {
                     CloseFile();
-                    OpenFile();
+                    OpenFile(record.Timestamp.Date);
                 }
 
                 _logFileStream?

@@ -7,7 +7,9 @@ namespace PRILEVIA.Define.Services.Services.DataManagement;
 public interface IDataManager : ISingletonResolvableObject
 {
     /// <summary>
-    /// With useCache false, cached rows are dropped and read again from the database.
+    /// With useCache false, the caches are dropped and read again through the manager's one
+    /// context: rows added since appear, but rows that the context already tracks keep their
+    /// values.
     /// </summary>
     IDataReadSession CreateReadSession(bool useCache);
 

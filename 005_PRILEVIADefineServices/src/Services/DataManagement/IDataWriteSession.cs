@@ -3,7 +3,8 @@ using PRILEVIA.Define.Domain.Entities;
 namespace PRILEVIA.Define.Services.Services.DataManagement;
 
 /// <summary>
-/// Changes are kept in the session's context until ApplyChanges saves them.
+/// Changes are kept in the manager's shared context, not a session's own, until ApplyChanges
+/// saves them; a session disposed without ApplyChanges leaves them pending for the next.
 /// </summary>
 public interface IDataWriteSession : IDataReadSession
 {
