@@ -46,17 +46,18 @@ internal sealed class SettingsStorage : DisposableObject, ISettingsStorage
         {
             if (_properties != null) return;
             using var context = new MainDbContext(_applicationContext);
-            // Duplicate names in the table would make Add throw and leave a partly filled cache in
-            // place.
-            _properties = new Dictionary<string, CachedProperty>();
+            // The cache is assigned only once it is full, so a load that throws is tried again on
+            // the next call.
+            var properties = new Dictionary<string, CachedProperty>();
             foreach (var property in context.Properties)
-                _properties.Add(property.Name, new CachedProperty(property.Name, property.Value));
+                properties.Add(property.Name, new CachedProperty(property.Name, property.Value));
+            _properties = properties;
         }
     }
 
     /// <summary>
     /// Body of the writer thread. It keeps one context for its whole life, so rows found or added
-    /// earlier stay tracked across batches.
+    /// earlier stay tracked across batches until a save fails.
     /// </summary>
     private void ProcessingEventThreadFunc()
     {
@@ -105,8 +106,10 @@ internal sealed class SettingsStorage : DisposableObject, ISettingsStorage
             }
             catch (Exception ex)
             {
-                // A failed save is only logged. Its values are not queued again, so the cache can
+                // A failed save is logged and its changes are dropped from the context, so later
+                // batches can still be saved. Its values are not queued again, so the cache can
                 // hold values the database lacks.
+                context.ChangeTracker.Clear();
                 WorkspaceLogger.Error(ex);
             }
         }

@@ -101,6 +101,7 @@ public class DataManagerTests
                 var supplierProduct = session.CreateOrUpdateSupplierProduct(new SupplierProductEntity { OfferId = "sp-1", Name = "current", Model = "model" });
                 session.CreateSupplierProductSnapshot(new SupplierProductSnapshotEntity { Name = "past" }, supplierProduct, snapshotTime);
                 session.CreateMinRetailPriceViolation(new MinRetailPriceViolationEntity { ShopId = Shop, Sku = 1, DateTime = snapshotTime });
+                session.CreateMinRetailPriceViolation(new MinRetailPriceViolationEntity { ShopId = Shop, Sku = 1, DateTime = snapshotTime.AddDays(1) });
             });
         }
 
@@ -127,7 +128,9 @@ public class DataManagerTests
         Assert.Equal(new[] { "current", "past" }, read.SupplierProductSnapshots.All.Select(x => x.Name).Order());
         var past = Assert.IsType<SupplierProductSnapshotEntity>(Assert.Single(read.GetSupplierProductSnapshots(supplierProduct, x => x.Name == "past")));
         Assert.Equal(snapshotTime, past.RecordUpdateDateTime);
-        Assert.Equal(snapshotTime, Assert.Single(read.MinRetailPriceViolations.All).DateTime);
+        var violationKey = new MinRetailPriceViolationKey(Shop, 1, snapshotTime);
+        var matchesKey = MinRetailPriceViolationEntity.TransformKeyToExpression(violationKey).Delegate;
+        Assert.Single(read.MinRetailPriceViolations.All.Cast<MinRetailPriceViolationEntity>(), x => matchesKey(x));
     }
 
     [Fact]

@@ -2,7 +2,9 @@ using System.ComponentModel;
 using System.Globalization;
 using PRILEVIA.Define.Services.Services.Resolver;
 using PRILEVIA.Define.Services.Services.SettingsStorage;
+using Microsoft.Data.Sqlite;
 using PRILEVIA.Example;
+using PRILEVIA.Services.DataManagement.DbContext;
 
 namespace PRILEVIA.Tests;
 
@@ -49,6 +51,44 @@ public class SettingsStorageTests
         Assert.False(settings.GetValue("Word", typeof(DayOfWeek), out _));
         Assert.False(settings.GetValue("Word", typeof(int), out _));
         Assert.False(settings.GetValue("Word", typeof(Temperature), out _));
+    }
+
+    [Fact]
+    public void ValueSetAfterARefusedSaveIsStillWritten()
+    {
+        using var folder = new TestFolder();
+        using (var context = new MainDbContext(folder.CreateContext()))
+            context.ExecuteCommand("CREATE TRIGGER RefuseBad BEFORE INSERT ON Property WHEN NEW.Name = 'Bad' BEGIN SELECT RAISE(ABORT, 'refused'); END");
+        using var refused = new ManualResetEventSlim();
+        using (var core = new ExampleCore(folder.CreateContext(), line => { if (line.Contains("|Error|")) refused.Set(); }))
+        {
+            var settings = core.RootTypeResolver.Resolve<ISettingsStorage>();
+            settings.SetValue("Bad", "value");
+            Assert.True(refused.Wait(10000));
+            settings.SetValue("Good", "value");
+        }
+
+        using var next = new ExampleCore(folder.CreateContext());
+        Assert.Equal("value", Read(next.RootTypeResolver.Resolve<ISettingsStorage>(), "Good", typeof(string)));
+    }
+
+    [Fact]
+    public void SettingsAreLoadedAgainAfterAFailedFirstLoad()
+    {
+        using var folder = new TestFolder();
+        using (var core = new ExampleCore(folder.CreateContext()))
+            core.RootTypeResolver.Resolve<ISettingsStorage>().SetValue("Kept", "value");
+
+        using var next = new ExampleCore(folder.CreateContext());
+        var settings = next.RootTypeResolver.Resolve<ISettingsStorage>();
+        using (var context = new MainDbContext(folder.CreateContext()))
+        {
+            context.ExecuteCommand("ALTER TABLE Property RENAME TO Hidden");
+            Assert.ThrowsAny<SqliteException>(() => settings.GetValue("Kept", typeof(string), out _));
+            context.ExecuteCommand("ALTER TABLE Hidden RENAME TO Property");
+        }
+
+        Assert.Equal("value", Read(settings, "Kept", typeof(string)));
     }
 
     [Fact]

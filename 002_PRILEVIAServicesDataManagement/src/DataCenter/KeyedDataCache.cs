@@ -71,11 +71,10 @@ public abstract class KeyedDataCache<TDbContext, TDeclaration, TImplementation, 
     {
         lock (_indexedDataLock)
         {
-            // Dropping the index before the base data is cleared means the next indexed lookup
-            // rebuilds it from reloaded records.
+            // The index and the base data are cleared under the index lock, so the next indexed
+            // lookup rebuilds it from reloaded records.
             _indexedData = null;
+            base.Clear();
         }
-
-        base.Clear();
     }
 }

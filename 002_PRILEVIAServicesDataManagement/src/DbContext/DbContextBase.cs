@@ -141,8 +141,8 @@ namespace PRILEVIA.Services.DataManagement.DbContext
         public void ExecuteCommand(string sqlCommand)
         {
             var connection = GetDbConnection();
-            // Open is called every time; opening a connection that is already open, as the
-            // in-memory one always is, throws.
+            // Open is called every time; on a connection that is already open, as the in-memory
+            // one always is, SQLite's Open returns at once.
             connection.Open();
 
             using var dbCommand = connection.CreateCommand();
@@ -158,7 +158,7 @@ namespace PRILEVIA.Services.DataManagement.DbContext
             var connection = GetDbConnection();
             connection.Open();
 
-            var command = connection.CreateCommand();
+            using var command = connection.CreateCommand();
             // Смотреть SQLite sqlite_schema at https://www.sqlite.org/schematab.html .
             // https://stackoverflow.com/questions/6442916/how-do-i-get-the-schema-information-for-an-sqlite-db-in-c-sharp
             command.CommandText = "SELECT * FROM sqlite_schema";

@@ -43,12 +43,12 @@ public class MinRetailPriceViolationEntity : IdentifiedEntity,
     }
     
     /// <summary>
-    /// The lookup expression compares only shop and SKU, so every violation for one shop and SKU
-    /// matches the key regardless of DateTime.
+    /// The lookup expression compares shop, SKU and DateTime, so it matches the one violation the
+    /// key names.
     /// </summary>
     public static DatabaseExpression<Func<MinRetailPriceViolationEntity, bool>> TransformKeyToExpression(MinRetailPriceViolationKey key)
     {
-        return new DatabaseExpression<Func<MinRetailPriceViolationEntity, bool>>(x => x.ShopId == key.ShopId && x.Sku == key.Sku,
-            x => x.ShopId == key.ShopId && x.Sku == key.Sku);
+        return new DatabaseExpression<Func<MinRetailPriceViolationEntity, bool>>(x => x.ShopId == key.ShopId && x.Sku == key.Sku && x.DateTime == key.DateTime,
+            x => x.ShopId == key.ShopId && x.Sku == key.Sku && x.DateTime == key.DateTime);
     }
 }

@@ -80,10 +80,7 @@ namespace PRILEVIA.Services.DataManagement.Objects
             get; set;
         }
 
-        /// <summary>
-        /// This has no EntityField attribute, unlike the other fields, so it is not persisted and
-        /// reads false after a reload.
-        /// </summary>
+        [EntityField]
         public bool WebOutOfStock 
         { 
             get; set; 

@@ -78,9 +78,7 @@ namespace PRILEVIA.Services.DataManagement.Objects
             get; set;
         }
 
-        /// <summary>
-        /// Not marked EntityField, so the web out-of-stock flag is not saved with the snapshot.
-        /// </summary>
+        [EntityField]
         public bool WebOutOfStock
         {
             get; set;
