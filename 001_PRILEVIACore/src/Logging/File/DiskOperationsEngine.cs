@@ -161,9 +161,14 @@ internal sealed class DiskOperationsEngine : IDisposable
 
     public void Dispose()
     {
-        _fileOperationsTimer.Dispose();
-        // The timer is stopped first, then whatever is still queued is written, so records
+        // The timer is stopped first and a drain it is running is waited for, so that drain cannot
+        // reopen the file after CloseFile. Then whatever is still queued is written, so records
         // enqueued before Dispose are not lost.
+        using (var timerStopped = new ManualResetEvent(false))
+        {
+            if (_fileOperationsTimer.Dispose(timerStopped))
+                timerStopped.WaitOne();
+        }
         ProcessQueue();
         CloseFile();
         // Frees the key so a new engine may be created for the same folder and context.
