@@ -168,6 +168,25 @@ public class DataManagerTests
     }
 
     [Fact]
+    public void WritesAfterARefusedSaveAreStillApplied()
+    {
+        using var folder = new TestFolder();
+        using var core = new ExampleCore(folder.CreateContext());
+        var time = new DateTime(2026, 1, 2);
+        Assert.Throws<Microsoft.EntityFrameworkCore.DbUpdateException>(() => Write(core, session =>
+        {
+            session.CreateMinRetailPriceViolation(new MinRetailPriceViolationEntity { ShopId = Shop, Sku = 1, DateTime = time });
+            session.CreateMinRetailPriceViolation(new MinRetailPriceViolationEntity { ShopId = Shop, Sku = 1, DateTime = time });
+        }));
+
+        Write(core, session => session.CreateOrUpdateProduct(new ProductEntity { ShopId = Shop, OfferId = "offer-1" }));
+
+        using var read = DataManagerOf(core).CreateReadSession(false);
+        Assert.Equal("offer-1", Assert.Single(read.Products.All).OfferId);
+        Assert.Empty(read.MinRetailPriceViolations.All);
+    }
+
+    [Fact]
     public void BatchModeFindsExistingRowsThroughTheIndex()
     {
         using var folder = new TestFolder();

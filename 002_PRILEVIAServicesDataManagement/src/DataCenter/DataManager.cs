@@ -666,16 +666,26 @@ namespace PRILEVIA.Services.DataManagement.DataCenter
 		    }
 
 		    /// <summary>
-		    /// Caches are cleared only when SaveChanges reports written rows, so a save with no
-		    /// changes keeps cached data for later sessions. Records added in this session stay out
-		    /// of the caches until this runs.
+		    /// Caches are cleared only when SaveChanges reports written rows or fails, so a save with
+		    /// no changes keeps cached data for later sessions. Records added in this session stay out
+		    /// of the caches until this runs. A failed save drops this session's changes from the
+		    /// context, so later sessions are not refused for them again.
 		    /// </summary>
 		    public void ApplyChanges()
 		    {
                 ExecuteMainContext(mainContext =>
 		        {
-		            if (mainContext.SaveChanges() > 0)
+		            try
+		            {
+		                if (mainContext.SaveChanges() > 0)
+		                    Owner.ResetCache();
+		            }
+		            catch
+		            {
+		                mainContext.ChangeTracker.Clear();
 		                Owner.ResetCache();
+		                throw;
+		            }
 		        });
 		    }
 
